@@ -1,0 +1,56 @@
+namespace BraviDor.UI.Data.Collections
+{
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.ComponentModel;
+    using System.Reflection;
+
+    /// <summary>
+    /// Orders items by one property's value, using Comparer&lt;T&gt;.Default for that property's
+    /// type.
+    /// </summary>
+    public class PropertyComparer<T> : IComparer<T>
+    {
+        private readonly IComparer comparer;
+        private PropertyDescriptor propertyDescriptor;
+        private int reverse;
+
+        public PropertyComparer(PropertyDescriptor property, ListSortDirection direction)
+        {
+            this.propertyDescriptor = property;
+            Type comparerForPropertyType = typeof(Comparer<>).MakeGenericType(property.PropertyType);
+            // The comparer is chosen once here from the constructor's property type.
+            // SetPropertyAndDirection does not rebuild it.
+            this.comparer = (IComparer)comparerForPropertyType.InvokeMember("Default", BindingFlags.GetProperty | BindingFlags.Static | BindingFlags.Public, null, null, null);
+            this.SetListSortDirection(direction);
+        }
+
+        #region IComparer<T> Members
+
+        public int Compare(T x, T y)
+        {
+            // reverse is 1 or -1. For example, a raw result of -1 becomes 1 when descending.
+            return reverse * comparer.Compare(propertyDescriptor.GetValue(x), propertyDescriptor.GetValue(y));
+        }
+
+        #endregion IComparer<T> Members
+
+        private void SetPropertyDescriptor(PropertyDescriptor descriptor)
+        {
+            this.propertyDescriptor = descriptor;
+        }
+
+        private void SetListSortDirection(ListSortDirection direction)
+        {
+            this.reverse = direction == ListSortDirection.Ascending ? 1 : -1;
+        }
+
+        public void SetPropertyAndDirection(PropertyDescriptor descriptor, ListSortDirection direction)
+        {
+            this.SetPropertyDescriptor(descriptor);
+            this.SetListSortDirection(direction);
+        }
+
+    }
+}
