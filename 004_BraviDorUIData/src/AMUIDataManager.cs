@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using BraviDor.Data;
 using BraviDor.Data.Auditing;
-using BraviDor.Data.Auditing.Filters;
 using BraviDor.Data.ErrorHandling;
 using BraviDor.Data.FileLocking;
 using BraviDor.Data.Licensing;

@@ -26,6 +26,10 @@ namespace BraviDor.UI.Data
         /// </summary>
         Name,
         Fqdn,
-        IpAddress
+        IpAddress,
+        /// <summary>
+        /// The link takes a variable's value rather than a computer property.
+        /// </summary>
+        Variable
     }
 }

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using AM.Data.Manager.Environments.Maintenance;
 using BraviDor.Data;
 using BraviDor.Data.Auditing;
 using BraviDor.Data.FileLocking;
-using BraviDor.Data.Linking;
 using BraviDor.Data.MediaConfig;
 
 namespace BraviDor.UI.Data.Blueprints

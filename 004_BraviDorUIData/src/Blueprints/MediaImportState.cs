@@ -1,4 +1,3 @@
-using AM.Data.Manager;
 using BraviDor.Data;
 using BraviDor.Data.MediaConfig;
 
@@ -32,6 +31,11 @@ namespace BraviDor.UI.Data.Blueprints
         /// <summary>
         /// Media exists in the blueprint from when it was prepared.
         /// </summary>
-        ExistsInBlueprint
+        ExistsInBlueprint,
+
+        /// <summary>
+        /// Media is missing in the environment, but exists in the blueprint.
+        /// </summary>
+        MissingButExistsInBlueprint
     }
 }

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BraviDor.Data.EnvironmentUtilities;
-using BraviDor.Data.Linking;
-using AM.Data.Types;
 
 namespace BraviDor.UI.Data.Blueprints
 {
