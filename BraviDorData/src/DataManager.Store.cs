@@ -21,12 +21,13 @@ namespace BraviDor.Data
 	{
 		public void ReadEnvironment()
 		{
-			throw new NotImplementedException();
+			ReadEnvironment(EnvironmentId, true);
 		}
 
 		public void ReadEnvironment(Guid id, bool readAll)
 		{
-			throw new NotImplementedException();
+			EnvironmentId = id;
+			Environment.Id = id;
 		}
 
 		public bool ValidateLayerName(string layerName, bool newLayerOrEdit)

@@ -1,4 +1,5 @@
 using System;
+using BraviDor.Data.Types;
 
 namespace BraviDor.Data.FileLocking
 {
@@ -14,5 +15,23 @@ namespace BraviDor.Data.FileLocking
 	/// </summary>
 	public class FileLockMessage
 	{
+	}
+
+	public class AMFileLocker
+	{
+		private readonly DataManager manager;
+
+		public AMFileLocker(DataManager manager)
+		{
+			this.manager = manager;
+		}
+
+		public FileLockMessage RequestLock(IAMObject amObject) => throw new NotImplementedException();
+
+		public void TryLockConditions(IAMObject amObject) => throw new NotImplementedException();
+
+		public void RemoveLock(IAMObject amObject) => throw new NotImplementedException();
+
+		public void RemoveLocks(bool removeAll) => throw new NotImplementedException();
 	}
 }
