@@ -31,12 +31,20 @@ namespace BraviDor.Data
 
 		public void ReadPrivateVariables(Guid componentId)
 		{
-			throw new NotImplementedException();
+			var package = Environment.Packages.First(p => p.Id == componentId);
+			package.PrivateVariables.Clear();
+			package.PrivateVariables.AddRange(LoadAll(Path.Combine(PackagePath(componentId), "Variables")).Select(VariableFromXml<Variable>));
+			AttachFilters(componentId, package.PrivateVariables);
 		}
 
 		public void ReadGlobalVariables()
 		{
-			throw new NotImplementedException();
+			Environment.Variables.Clear();
+			Environment.Variables.AddRange(LoadAll(ConfigFolder("variables")).Select(VariableFromXml<Variable>));
+			foreach (var group in Environment.Variables.GroupBy(v => v.ParentId))
+			{
+				AttachFilters(group.Key, group);
+			}
 		}
 
 		public void DeleteObsoleteOverrides()

@@ -8,6 +8,24 @@ namespace BraviDor.Data.Maintenance
 	/// </summary>
 	public class MaintenanceStatus
 	{
+		public Guid CollectionId { get; set; }
+
+		/// <summary>
+		/// One entry per status file of the collection.
+		/// </summary>
+		public List<ComputerMaintenance> Computers { get; } = new List<ComputerMaintenance>();
+	}
+
+	/// <summary>
+	/// One computer's maintenance status file: the state its agent reported, and when.
+	/// </summary>
+	public class ComputerMaintenance
+	{
+		public Guid ComputerId { get; set; }
+
+		public string State { get; set; }
+
+		public DateTime Time { get; set; }
 	}
 }
 
@@ -18,6 +36,11 @@ namespace BraviDor.Data
 	/// </summary>
 	public class DashboardComputer
 	{
+		public Guid Id { get; set; }
+
+		public string Name { get; set; }
+
+		public List<DashboardComputerParamaterData> Parameters { get; set; }
 	}
 
 	/// <summary>
@@ -25,6 +48,11 @@ namespace BraviDor.Data
 	/// </summary>
 	public class DashboardComputerParamaterData
 	{
+		public string Name { get; set; }
+
+		public string Value { get; set; }
+
+		public DateTime Time { get; set; }
 	}
 
 	/// <summary>
@@ -32,5 +60,27 @@ namespace BraviDor.Data
 	/// </summary>
 	public interface INotificationAction
 	{
+		Guid Id { get; }
+
+		string Title { get; }
+
+		string Message { get; }
+
+		DateTime Time { get; }
+
+		bool IsRead { get; set; }
+	}
+
+	public class NotificationAction : INotificationAction
+	{
+		public Guid Id { get; set; } = Guid.NewGuid();
+
+		public string Title { get; set; }
+
+		public string Message { get; set; }
+
+		public DateTime Time { get; set; } = DateTime.Now;
+
+		public bool IsRead { get; set; }
 	}
 }
