@@ -11,9 +11,12 @@ namespace BraviDor.Data
 	{
 		#region Environment
 
+		/// <summary>
+		/// Opens the registry's default environment.
+		/// </summary>
 		public void ReadEnvironment()
 		{
-			ReadEnvironment(EnvironmentId, true);
+			ReadEnvironment(ParseEnvironmentId(Registry.GetAMEnvironment()), true);
 		}
 
 		/// <summary>

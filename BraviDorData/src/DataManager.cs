@@ -32,7 +32,7 @@ namespace BraviDor.Data
 			Environment = new Environment { Id = environmentId };
 			MediaPathResolver = new MediaPathResolver(AMFileShare);
 			AMFileLocker = new AMFileLocker(this);
-			ReadEnvironment();
+			ReadEnvironment(environmentId, true);
 		}
 
 		public Environment Environment { get; }
