@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using BraviDor.Data.Auditing;
 using BraviDor.Data.ErrorHandling;
 using BraviDor.Data.FileLocking;
@@ -14,7 +15,6 @@ using BraviDor.Data.Threading;
 using BraviDor.Data.Types;
 using BraviDor.Data.Types.Import;
 using File = BraviDor.Data.Types.File;
-using System.Xml.Linq;
 using IOFile = System.IO.File;
 
 namespace BraviDor.Data
@@ -104,11 +104,6 @@ namespace BraviDor.Data
 		/// Deletes config\files\{id}, the folder that holds the file.
 		/// </summary>
 		public void DeleteImportedFile(ImportedFile importedFile) => DeleteFolder(ImportedPath(importedFile.Id));
-
-		private static void DeleteFolder(string path)
-		{
-			if (Directory.Exists(path)) Directory.Delete(path, true);
-		}
 
 		/// <summary>
 		/// Copies the folder tree source into destination, overwriting files, and reports each file
