@@ -217,7 +217,8 @@ namespace BraviDor.UI.Data.Dtap
                 var catList = this.CurrentEnvironment.GetPackageCategoryWithParents(packageCategory.Id);
                 if (catList != null)
                 {
-                    foreach (var category in catList)
+                    // The list runs from the category up to its root: add the root first.
+                    foreach (var category in Enumerable.Reverse(catList))
                     {
                         // Categories already present are skipped. Parent is looked up in the next
                         // environment at the time of adding. It is found only if it existed there
