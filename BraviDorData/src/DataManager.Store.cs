@@ -83,6 +83,7 @@ namespace BraviDor.Data
 				}
 				Environment.Packages.Add(package);
 				ReadPrivateVariables(id);
+				ReadActionItems(id);
 			}
 		}
 

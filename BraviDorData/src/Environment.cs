@@ -71,7 +71,8 @@ namespace BraviDor.Data
 		public List<Variable> GetGlobalVariables(Guid packageId) => Variables.Where(v => v.ParentId == packageId).ToList();
 
 		/// <summary>
-		/// The category followed by its parents up to the root; null when the category is unknown.
+		/// The category's root first, then each child down to the category; null when the category is
+		/// unknown.
 		/// </summary>
 		public List<PackageCategory> GetPackageCategoryWithParents(Guid packageCategoryId)
 		{
@@ -80,7 +81,7 @@ namespace BraviDor.Data
 			var result = new List<PackageCategory>();
 			for (; category != null && !result.Contains(category); category = category.Parent)
 			{
-				result.Add(category);
+				result.Insert(0, category);
 			}
 			return result;
 		}

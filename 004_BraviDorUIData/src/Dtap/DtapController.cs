@@ -217,8 +217,7 @@ namespace BraviDor.UI.Data.Dtap
                 var catList = this.CurrentEnvironment.GetPackageCategoryWithParents(packageCategory.Id);
                 if (catList != null)
                 {
-                    // The list runs from the category up to its root: add the root first.
-                    foreach (var category in Enumerable.Reverse(catList))
+                    foreach (var category in catList)
                     {
                         // Categories already present are skipped. Parent is looked up in the next
                         // environment at the time of adding. It is found only if it existed there
