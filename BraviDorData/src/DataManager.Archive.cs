@@ -6,16 +6,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using BraviDor.Data.Auditing;
-using BraviDor.Data.ErrorHandling;
-using BraviDor.Data.FileLocking;
-using BraviDor.Data.Licensing;
-using BraviDor.Data.Maintenance;
-using BraviDor.Data.MediaConfig;
 using BraviDor.Data.Threading;
 using BraviDor.Data.Types;
 using BraviDor.Data.Types.Import;
 using Ionic.Zip;
-using File = BraviDor.Data.Types.File;
 using IOFile = System.IO.File;
 
 namespace BraviDor.Data

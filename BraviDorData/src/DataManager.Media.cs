@@ -5,16 +5,8 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using BraviDor.Data.Auditing;
-using BraviDor.Data.ErrorHandling;
-using BraviDor.Data.FileLocking;
-using BraviDor.Data.Licensing;
-using BraviDor.Data.Maintenance;
-using BraviDor.Data.MediaConfig;
 using BraviDor.Data.Threading;
 using BraviDor.Data.Types;
-using BraviDor.Data.Types.Import;
-using File = BraviDor.Data.Types.File;
 using IOFile = System.IO.File;
 
 namespace BraviDor.Data
