@@ -61,7 +61,7 @@ namespace BraviDor.Tests.Logging
 			logger.ClearLog();
 			using (var log = new EventLog("AM"))
 			{
-				Assert.Equal(0, log.Entries.Count);
+				Assert.Empty(log.Entries);
 			}
 		}
 

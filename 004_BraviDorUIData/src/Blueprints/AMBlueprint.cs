@@ -324,7 +324,7 @@ namespace BraviDor.UI.Data.Blueprints
             {
                 var mediaPath = Path.Combine(path, "Media");
                 Directory.CreateDirectory(mediaPath);
-                foreach (var pStorage in this.Packages.Where(p => p.MediaStorage != null).Select(p => p.MediaStorage))
+                foreach (var pStorage in this.Packages.Where(p => p.MediaStorage != null && !p.MediaStorage.IsMediaInfoNullOrDefault()).Select(p => p.MediaStorage))
                 {
                     var packagePath = Path.Combine(mediaPath, pStorage.MediaInfo.Id.ToString(), pStorage.RevisionNo.ToString());
                     Directory.CreateDirectory(packagePath);
@@ -374,6 +374,7 @@ namespace BraviDor.UI.Data.Blueprints
                         var bf = new BinaryFormatter { Binder = new BlueprintSerializationBinder() };
                         bp = (AMBlueprint)bf.Deserialize(memoryStream);
                         bp.FullSize = new FileInfo(path).Length;
+                        bp.Location = path;
                     }
                 }
             }
@@ -532,8 +533,7 @@ namespace BraviDor.UI.Data.Blueprints
                     RelinkVariablesToCollection(link, collectionLink); //Remove variable and switch it to become collection link
                 }
 
-                if (collectionLink.LinkedVariable.Variable.Id != destinationVariable.Variable.Id ||
-                     collectionLink.LinkedVariable.Variable.ParentId != destinationVariable.Variable.ParentId)
+                if (!CollectionLinks.IsVariableLinkedToCollection(destinationVariable))
                 {
                     CollectionLinks.Add(new VariableLinkToCollection
                     {
@@ -768,7 +768,7 @@ namespace BraviDor.UI.Data.Blueprints
             }
             catch (Exception)
             {
-                result.ValidationMessage = "Blueprint version should be non-neagative integer";
+                result.ValidationMessage = "Blueprint version should be non-negative integer";
                 return result;
             }
 

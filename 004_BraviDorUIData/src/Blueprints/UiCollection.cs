@@ -198,7 +198,9 @@ namespace BraviDor.UI.Data.Blueprints
 			// The copy's Layers list was left empty at load and is filled only here. A second Save
 			// would append the same links again.
 			Collection.Layers.AddRange(Layers.Select(l => new CollectionLayer(l.Layer, l.OrderNumbers.Get(Id))));
-			Collection.OverriddenVariables.AddRange(OverriddenVariables.Select(uiV => uiV.Variable).Cast<OverriddenVariable>().ToList());
+			List<OverriddenVariable> overrides = OverriddenVariables.Select(uiV => uiV.Variable).Cast<OverriddenVariable>().ToList();
+			Collection.OverriddenVariables.RemoveAll(ov => overrides.Any(o => o.Id == ov.Id && o.ParentId == ov.ParentId));
+			Collection.OverriddenVariables.AddRange(overrides);
 			UIDataController.Controller.Manager.InsertCollection(Collection);
 
 			foreach (UiLayer uiLayer in Layers)
