@@ -25,10 +25,8 @@ namespace BraviDor.Data
 		public void ReadEnvironment(Guid id, bool readAll)
 		{
 			EnvironmentId = id;
-			var environment = LoadFile(Path.Combine(ConfigPath, "Environment.xml"));
 			Environment.Id = id;
-			Environment.Name = (string)environment?.Attribute("Name") ?? id.ToString();
-			Environment.Type = Enum.TryParse((string)environment?.Attribute("Type"), out EnvironmentType type) ? type : default(EnvironmentType);
+			ReadEnvironmentFile(Environment, LoadFile(Path.Combine(ConfigPath, "Environment.xml")));
 
 			Environment.ConfigurationCategories.Clear();
 			Environment.ConfigurationCategories.AddRange(LoadAll(ConfigFolder("configurationcategories")).Select(e => new ConfigurationCategory { Id = ReadGuid(e, "Id"), Name = (string)e.Attribute("Name") }));
@@ -44,6 +42,16 @@ namespace BraviDor.Data
 			Environment.UserTargetedLayers.Clear();
 			Environment.UserTargetedLayers.AddRange(LoadAll(ConfigFolder("usertargetedlayers")).Select(e => new UserTargetedLayer { Id = ReadGuid(e, "Id"), Name = (string)e.Attribute("Name") }));
 			ReadGlobalVariables();
+		}
+
+		/// <summary>
+		/// Takes the name and type from the environment's Environment.xml; without one the name is the
+		/// id and the type the first stage.
+		/// </summary>
+		internal static void ReadEnvironmentFile(Environment environment, XElement element)
+		{
+			environment.Name = (string)element?.Attribute("Name") ?? environment.Id.ToString();
+			environment.Type = Enum.TryParse((string)element?.Attribute("Type"), out EnvironmentType type) ? type : default(EnvironmentType);
 		}
 
 		private void ReadPackageCategories()

@@ -56,13 +56,9 @@ namespace BraviDor.Data
 		private static Environment ReadEnvironment(string central, Guid id)
 		{
 			var path = Path.Combine(central, id.ToString(), "config", "Environment.xml");
-			var element = File.Exists(path) ? XElement.Load(path) : null;
-			return new Environment
-			{
-				Id = id,
-				Name = (string)element?.Attribute("Name") ?? id.ToString(),
-				Type = Enum.TryParse((string)element?.Attribute("Type"), out EnvironmentType type) ? type : default(EnvironmentType)
-			};
+			var environment = new Environment { Id = id };
+			DataManager.ReadEnvironmentFile(environment, File.Exists(path) ? XElement.Load(path) : null);
+			return environment;
 		}
 	}
 }
