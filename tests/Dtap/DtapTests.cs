@@ -123,6 +123,35 @@ namespace BraviDor.Tests.Dtap
 		}
 
 		[Fact]
+		public void PromotedTwice_TheSecondRoundReplacesFilesIconAndVariables()
+		{
+			var package = new Package { Name = "Writer" };
+			current.AddPackage(package);
+			Directory.CreateDirectory(Path.Combine(package.Path, "Files"));
+			var privateVariable = NewVariable(package.Id, false, "first");
+			var global = NewVariable(package.Id, true, "first");
+			current.AddVariable(privateVariable);
+			current.AddVariable(global);
+			foreach (var round in new[] { "first", "second" })
+			{
+				File.WriteAllText(package.IconPath, round);
+				File.WriteAllText(Path.Combine(package.Path, "Files", "setup.msi"), round);
+				privateVariable.Value = global.Value = round;
+				current.SaveVariable(privateVariable);
+				current.SaveVariable(global);
+				var controller = OpenNext();
+				controller.InsertPackage(controller.CurrentEnvironment.Packages.Single());
+			}
+
+			var next = new AMUIDataManager(acceptance).Environment;
+			var promoted = next.Packages.Single();
+			Assert.Equal("second", File.ReadAllText(promoted.IconPath));
+			Assert.Equal("second", File.ReadAllText(Path.Combine(promoted.Path, "Files", "setup.msi")));
+			Assert.Equal("second", promoted.PrivateVariables.Single().Value);
+			Assert.Equal("second", next.Variables.Single().Value);
+		}
+
+		[Fact]
 		public void ReplaceVariablesFromNextEnv_KeepsTheNextEnvironmentsValueAndFilters()
 		{
 			var package = new Package { Name = "Viewer" };
@@ -164,18 +193,21 @@ namespace BraviDor.Tests.Dtap
 		}
 
 		[Fact]
-		public void PromotedCollection_WithoutItsParentThere_IsARootWithItsImportedFiles()
+		public void PromotedCollection_WithoutItsParentThere_IsARootWithItsImportedFileAndFolder()
 		{
 			var plugin = Guid.NewGuid();
 			var plugins = Path.Combine(TestStore.Central, test.ToString(), "config", "plugins");
 			Directory.CreateDirectory(plugins);
 			new XElement("Plugin", new XAttribute("Id", plugin), new XAttribute("Name", "Installer")).Save(Path.Combine(plugins, $"{plugin}.xml"));
-			var source = Path.Combine(TestStore.NewFolder(), "setup.msi");
-			File.WriteAllText(source, "msi");
+			var source = TestStore.NewFolder();
+			File.WriteAllText(Path.Combine(source, "setup.msi"), "msi");
 			var parent = new Collection { Name = "All" };
 			current.AddCollection(parent);
 			var child = new Collection { Name = "Laptops", Parent = parent };
-			child.OverriddenVariables.Add(new OverriddenVariable { ParentId = plugin, Type = typeof(ImportedFile), Value = current.ImportFile(source, "*.msi") });
+			var file = current.ImportFile(Path.Combine(source, "setup.msi"), "*.msi");
+			var folder = current.ImportFolder(source, Guid.Empty);
+			child.OverriddenVariables.Add(new OverriddenVariable { ParentId = plugin, Type = typeof(ImportedFile), Value = file });
+			child.OverriddenVariables.Add(new OverriddenVariable { ParentId = plugin, Type = typeof(ImportedFolder), Value = folder });
 			current.AddCollection(child);
 
 			var controller = OpenNext();
@@ -186,8 +218,11 @@ namespace BraviDor.Tests.Dtap
 			var promoted = new AMUIDataManager(acceptance).Environment.Collections.Single();
 			Assert.Equal("Laptops", promoted.Name);
 			Assert.Null(promoted.Parent);
-			Assert.Equal(plugin, promoted.OverriddenVariables.Single().ParentId);
-			Assert.Equal("msi", File.ReadAllText(Path.Combine(TestStore.Central, acceptance.ToString(), "config", "files", "setup.msi")));
+			Assert.Equal(current.GetPath(file, acceptance), ((ImportedFile)promoted.OverriddenVariables[0].Value).Path);
+			Assert.Equal(current.GetPath(folder, acceptance), ((ImportedFolder)promoted.OverriddenVariables[1].Value).Path);
+			Assert.Equal("msi", File.ReadAllText(current.GetPath(file, acceptance)));
+			Assert.Equal("msi", File.ReadAllText(Path.Combine(current.GetPath(folder, acceptance), "setup.msi")));
+			Assert.Equal(file.Path, ((ImportedFile)new AMUIDataManager(test).Environment.Collections.Single(c => c.Name == "Laptops").OverriddenVariables[0].Value).Path);
 		}
 
 		[Fact]

@@ -197,8 +197,8 @@ namespace BraviDor.UI.Data.Dtap
             // Reinsert the icon
             if (!string.IsNullOrEmpty(iconPath) && System.IO.File.Exists(iconPath))
             {
-                // Copy does not overwrite, so an icon already at the destination makes it throw.
-                System.IO.File.Copy(iconPath, package.IconPath);
+                // An icon from an earlier promotion is overwritten.
+                System.IO.File.Copy(iconPath, package.IconPath, true);
             }
 
             // Insert Package Category
@@ -265,7 +265,7 @@ namespace BraviDor.UI.Data.Dtap
         /// <summary>
         /// Copies only the top-level files of the package's Files folder; subfolders are not
         /// copied. Both paths are under the current file share. A missing source folder is not an
-        /// error. An existing destination file makes Copy throw.
+        /// error. An existing destination file is overwritten.
         /// </summary>
         private void MoveFiles(Guid packageId)
         {
@@ -288,7 +288,7 @@ namespace BraviDor.UI.Data.Dtap
                 if (name != null)
                 {
                     string destinationFile = System.IO.Path.Combine(newPath, name);
-                    System.IO.File.Copy(file, destinationFile);
+                    System.IO.File.Copy(file, destinationFile, true);
                 }
             }
         }
@@ -316,8 +316,8 @@ namespace BraviDor.UI.Data.Dtap
 
         /// <summary>
         /// Only overridden ImportedFile or ImportedFolder variables whose ParentId is a plugin of
-        /// the current environment are copied. They go flat into config\files with overwrite, so
-        /// two sources with the same file name end up as one file.
+        /// the current environment are copied. They go to config\files\{id} of the next
+        /// environment with overwrite, and the override gets a copy of its value that points there.
         /// </summary>
         private void MoveCollectionImportedFiles(Collection collection)
         {
@@ -325,19 +325,26 @@ namespace BraviDor.UI.Data.Dtap
 
             var pluginIds = this.CurrentEnvironment.Plugins.Select(p => p.Id).ToList();
 
-            // Get the paths of imported files/folders referenced by the collection's overridden variables
-            var fileList = collection.OverriddenVariables.Where(v => (v.Type == typeof(ImportedFile) || v.Type == typeof(ImportedFolder)) && pluginIds.Contains(v.ParentId)).Select(CurrentDataManager.GetImportedFileOrFolderPath).Where(f => !string.IsNullOrEmpty(f)).ToList();
-            foreach (var file in fileList)
+            // Get the overridden variables that reference imported files/folders
+            var variableList = collection.OverriddenVariables.Where(v => (v.Type == typeof(ImportedFile) || v.Type == typeof(ImportedFolder)) && pluginIds.Contains(v.ParentId) && !string.IsNullOrEmpty(CurrentDataManager.GetImportedFileOrFolderPath(v))).ToList();
+            foreach (var variable in variableList)
             {
-                // The folder is created only when there is at least one path to copy.
-                if (!System.IO.Directory.Exists(newFilePath))
-                {
-                    System.IO.Directory.CreateDirectory(newFilePath);
-                }
-
+                string file = CurrentDataManager.GetImportedFileOrFolderPath(variable);
                 string fileName = System.IO.Path.GetFileName(file);
 
-                System.IO.File.Copy(file, System.IO.Path.Combine(newFilePath, fileName), true);
+                // The current environment's value object is left as it is.
+                switch (variable.Value = ObjectCloner.Clone(variable.Value))
+                {
+                    case ImportedFile importedFile:
+                        importedFile.Path = System.IO.Path.Combine(newFilePath, importedFile.Id.ToString(), fileName);
+                        System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(importedFile.Path));
+                        System.IO.File.Copy(file, importedFile.Path, true);
+                        break;
+                    case ImportedFolder importedFolder:
+                        importedFolder.Path = System.IO.Path.Combine(newFilePath, importedFolder.Id.ToString());
+                        EnvironmentDataManager.CopyDirectoryDeep(file, importedFolder.Path);
+                        break;
+                }
             }
         }
 
