@@ -326,10 +326,15 @@ namespace BraviDor.UI.Data.Dtap
             var pluginIds = this.CurrentEnvironment.Plugins.Select(p => p.Id).ToList();
 
             // Get the overridden variables that reference imported files/folders
-            var variableList = collection.OverriddenVariables.Where(v => (v.Type == typeof(ImportedFile) || v.Type == typeof(ImportedFolder)) && pluginIds.Contains(v.ParentId) && !string.IsNullOrEmpty(CurrentDataManager.GetImportedFileOrFolderPath(v))).ToList();
+            var variableList = collection.OverriddenVariables.Where(v => (v.Type == typeof(ImportedFile) || v.Type == typeof(ImportedFolder)) && pluginIds.Contains(v.ParentId)).ToList();
             foreach (var variable in variableList)
             {
                 string file = CurrentDataManager.GetImportedFileOrFolderPath(variable);
+                if (string.IsNullOrEmpty(file))
+                {
+                    continue;
+                }
+
                 string fileName = System.IO.Path.GetFileName(file);
 
                 // The current environment's value object is left as it is.
