@@ -101,8 +101,8 @@ namespace BraviDor.Data
 		/// Copies the folder tree source into destination, overwriting files, and reports each file
 		/// copied (CurrentCount of TotalCount files, the copy as Message), then "Done" with IsDone. The
 		/// copy runs on the caller's thread, so the returned task is complete once the files are in
-		/// place (AMBlueprint.Save does not await it). A cancelled token stops the copy before the next
-		/// file with an OperationCanceledException.
+		/// place. A cancelled token stops the copy before the next file with an
+		/// OperationCanceledException.
 		/// </summary>
 		public async Task MoveFilesTask(string source, string destination, Action<ProgressInfo> handler, CancellationToken cancellationToken)
 		{

@@ -121,6 +121,14 @@ namespace BraviDor.Tests.Blueprint
 			link.Separator = ";";
 			blueprint.SetValueForCollectionLink(link, true);
 			Assert.Equal("127.0.0.1;127.0.0.1", host.Value);
+
+			var all = blueprint.Collections.Single(c => c.Name == "All");
+			blueprint.CollectionLinks.LinkVariableToCollection(host, all, CollectionLinkComputer.Last, CollectionLinkProperty.Name, ",");
+			Assert.Same(link, blueprint.CollectionLinks.GetVariableToCollectionLink(host));
+			Assert.Equal("All (Last, Name)", link.ToString());
+			Assert.Equal(",", link.Separator);
+			Assert.True(web.Computers[0].CanResolveNetworkName());
+			Assert.False(new UiComputer(new Computer { Name = "no-such-host.invalid" }).CanResolveNetworkName());
 		}
 
 		[Fact]
@@ -139,6 +147,8 @@ namespace BraviDor.Tests.Blueprint
 			Assert.False(VariableLinkToValue.CanLinkVariables(Var("a"), null));
 			Assert.True(VariableLinkToValue.CanLinkVariables(List("a", "b", "b"), List("b", "a")));
 			Assert.False(VariableLinkToValue.CanLinkVariables(List("a"), List("a", "b")));
+			Assert.False(VariableLinkToValue.CanLinkVariables(Var(null), Var("a")));
+			Assert.True(Var(null).IsDefault());
 		}
 
 		[Fact]
@@ -195,17 +205,36 @@ namespace BraviDor.Tests.Blueprint
 		}
 
 		[Fact]
-		public void SaveToZip_StopsWhenCancelled()
+		public void SaveAndDeploy_StopWhenCancelled_KeepingTheSavedBlueprint()
 		{
-			var zipper = Build().GetBluePrintZipper();
+			var blueprint = Build();
+			var zipper = blueprint.GetBluePrintZipper();
 			var cancellation = new CancellationTokenSource();
 			cancellation.Cancel();
 			Assert.ThrowsAny<OperationCanceledException>(() => zipper.SaveToZip(new AMProgress(null), cancellation.Token));
 			Assert.Empty(Directory.GetFiles(folder));
 
+			zipper.SaveToZip();
 			cancellation = new CancellationTokenSource();
 			zipper.TaskChanged += (s, e) => cancellation.Cancel();
 			Assert.ThrowsAny<OperationCanceledException>(() => zipper.SaveToZip(new AMProgress(null), cancellation.Token));
+			Assert.Equal(blueprint, AMBlueprint.Load(Directory.GetFiles(folder).Single()));
+
+			Manager.ReadEnvironment(TestStore.NewEnvironmentId());
+			cancellation = new CancellationTokenSource();
+			var progress = new AMProgress(p => { if (p.Message == "Importing Files...") cancellation.Cancel(); });
+			Assert.ThrowsAny<OperationCanceledException>(() => new BlueprintImporter(blueprint, blueprint.Location).Start(progress, cancellation.Token));
+		}
+
+		[Fact]
+		public void Package_WithoutMediaStorage_IsSavedWithoutARevision()
+		{
+			var uiPackage = Build().Packages.Single();
+			uiPackage.MediaStorage = null;
+
+			uiPackage.Save();
+
+			Assert.Null(UIDataController.Controller.Environment.Packages.Single(p => p.Id == package.Id).MediaRevision);
 		}
 
 		[Fact]

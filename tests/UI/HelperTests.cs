@@ -15,6 +15,8 @@ namespace BraviDor.Tests.UI
 			public string Name { get; set; }
 
 			public string Owner { get; set; }
+
+			public int Size { get; set; }
 		}
 
 		[Fact]
@@ -36,7 +38,7 @@ namespace BraviDor.Tests.UI
 		public void PropertyComparer_SortsByPropertyAndDirection_ThenByAnother()
 		{
 			var properties = TypeDescriptor.GetProperties(typeof(Item));
-			var items = new List<Item> { new Item { Name = "b", Owner = "x" }, new Item { Name = "a", Owner = "z" }, new Item { Name = "c", Owner = "y" } };
+			var items = new List<Item> { new Item { Name = "b", Owner = "x", Size = 2 }, new Item { Name = "a", Owner = "z", Size = 3 }, new Item { Name = "c", Owner = "y", Size = 1 } };
 			var comparer = new PropertyComparer<Item>(properties["Name"], ListSortDirection.Ascending);
 
 			items.Sort(comparer);
@@ -49,6 +51,10 @@ namespace BraviDor.Tests.UI
 			comparer.SetPropertyAndDirection(properties["Owner"], ListSortDirection.Ascending);
 			items.Sort(comparer);
 			Assert.Equal("xyz", string.Concat(items.Select(i => i.Owner)));
+
+			comparer.SetPropertyAndDirection(properties["Size"], ListSortDirection.Ascending);
+			items.Sort(comparer);
+			Assert.Equal(new[] { 1, 2, 3 }, items.Select(i => i.Size));
 		}
 
 		[Fact]

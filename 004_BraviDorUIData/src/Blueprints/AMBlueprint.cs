@@ -348,7 +348,7 @@ namespace BraviDor.UI.Data.Blueprints
 
         private static void CopyFiles(string source, string target)
         {
-              UIDataController.Controller.Manager.MoveFilesTask(source, target, (a) =>{}, default(CancellationToken));
+            EnvironmentDataManager.CopyDirectoryDeep(source, target);
         }
 
         public AMBlueprint Load()

@@ -55,28 +55,27 @@ namespace BraviDor.UI.Data.Blueprints
             _progress.Report("Calculating blueprint size...");
             _cancellationToken.ThrowIfCancellationRequested();
 
-            using (var stream = new FileStream(_blueprint.Location, FileMode.Create))
+            // ZipFile.Save(path) writes a temporary file beside the blueprint and replaces the
+            // blueprint only once the archive is complete, so a cancelled or failed save keeps it.
+            using (var zip = new ZipFile())
             {
-                using (var zip = new ZipFile())
+                zip.CompressionLevel = CompressionLevel.Default;
+                zip.SaveProgress += ZipOnSaveProgress;
+                zip.UseZip64WhenSaving = Zip64Option.AsNecessary;
+                zip.ParallelDeflateThreshold = -1; //never use parallell deflate, because it causes corruption. BUG in DOTNET library.
+
+                ZipMedia(zip);
+                ZipFiles(zip);
+
+                _progress.Report("Serializing blueprint object...");
+
+                using (Stream memoryStream = new MemoryStream())
                 {
-                    zip.CompressionLevel = CompressionLevel.Default;
-                    zip.SaveProgress += ZipOnSaveProgress;
-                    zip.UseZip64WhenSaving = Zip64Option.AsNecessary;
-                    zip.ParallelDeflateThreshold = -1; //never use parallell deflate, because it causes corruption. BUG in DOTNET library.
-
-                    ZipMedia(zip);
-                    ZipFiles(zip);
-
-                    _progress.Report("Serializing blueprint object...");
-
-                    using (Stream memoryStream = new MemoryStream())
-                    {
-                        IFormatter formatter = new BinaryFormatter();
-                        formatter.Serialize(memoryStream, _blueprint);
-                        memoryStream.Seek(0, SeekOrigin.Begin);
-                        zip.AddEntry(_blueprint.Name + ".bin", memoryStream);
-                        zip.Save(stream);
-                    }
+                    IFormatter formatter = new BinaryFormatter();
+                    formatter.Serialize(memoryStream, _blueprint);
+                    memoryStream.Seek(0, SeekOrigin.Begin);
+                    zip.AddEntry(_blueprint.Name + ".bin", memoryStream);
+                    zip.Save(_blueprint.Location);
                 }
             }
         }
@@ -103,7 +102,7 @@ namespace BraviDor.UI.Data.Blueprints
 
             _progress.Report("Compressing media...");
 
-            foreach (var package in _blueprint.Packages.Where(p => p.MediaStorage.MediaInfo != null))
+            foreach (var package in _blueprint.Packages.Where(p => p.MediaStorage != null && p.MediaStorage.MediaInfo != null))
             {
                 var packageMedia = package.MediaStorage;
                 var mediaDir = packageMedia.GetPathToRevision();

@@ -91,9 +91,10 @@ namespace BraviDor.UI.Data.Blueprints
                 throw new InvalidOperationException("No file exists at the specified file path.");
 
             var uiCollections = _blueprint.GetCollections();
-            var zip = ZipFile.Read(_filePath);
-
-            ImportBlueprint(uiCollections, zip);
+            using (var zip = ZipFile.Read(_filePath))
+            {
+                ImportBlueprint(uiCollections, zip);
+            }
         }
 
         /// <summary>
@@ -166,6 +167,7 @@ namespace BraviDor.UI.Data.Blueprints
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
+                throw;
             }
         }
 

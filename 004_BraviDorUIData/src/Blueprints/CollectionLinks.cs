@@ -41,6 +41,13 @@ namespace BraviDor.UI.Data.Blueprints
                 };
                 this.Add(link);
             }
+            else
+            {
+                link.Collection = collection;
+                link.Computer = computer;
+                link.Property = property;
+                link.Separator = separator;
+            }
         }
 
         public void UnlinkVariableFromCollection(UiVariable variable)

@@ -132,7 +132,7 @@ namespace BraviDor.UI.Data.Blueprints
 
 		public bool CanResolveNetworkName()
 		{
-			return string.IsNullOrEmpty(Computer.GetHostName()) || string.IsNullOrEmpty(Computer.GetIpAddress());
+			return !string.IsNullOrEmpty(Computer.GetHostName()) && !string.IsNullOrEmpty(Computer.GetIpAddress());
 		}
 		#endregion
 	}

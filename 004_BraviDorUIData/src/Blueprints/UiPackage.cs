@@ -141,8 +141,7 @@ namespace BraviDor.UI.Data.Blueprints
 		#region Constructors
 
 		/// <summary>
-		/// The storage starts as an empty PackageMediaStorage, not null, so Save can check it
-		/// without a null test.
+		/// The storage starts as an empty PackageMediaStorage; MediaStorage may later be set to null.
 		/// </summary>
 		private UiPackage()
 		{
@@ -277,7 +276,7 @@ namespace BraviDor.UI.Data.Blueprints
 			if (IsSaved) { return; }
 
 			// A revision is only restored from storage that holds media info.
-			if (Package.MediaRevision == null && !_mediaStorage.IsMediaInfoNullOrDefault())
+			if (Package.MediaRevision == null && _mediaStorage != null && !_mediaStorage.IsMediaInfoNullOrDefault())
 			{
 				Package.MediaRevision = new MediaRevision(_mediaStorage.MediaInfo.Id, _mediaStorage.RevisionNo);
 			}

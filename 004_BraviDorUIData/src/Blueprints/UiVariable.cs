@@ -139,11 +139,11 @@ namespace BraviDor.UI.Data.Blueprints
 			{
 				return value.IsDefault();
 			}
-			// A string counts as default when its text is empty. Other types without IDefaultable
+			// A string counts as default when its text is null or empty. Other types without IDefaultable
 			// never count as default.
 			if (Variable.Type == typeof(string))
 			{
-				return string.IsNullOrEmpty(Value.ToString());
+				return string.IsNullOrEmpty(Value?.ToString());
 			}
 
 			return false;

@@ -37,16 +37,13 @@ namespace BraviDor.UI.Data.Blueprints
         /// <param name="variable2">Variable resource</param>
         public static bool CanLinkVariables(UiVariable variable1, UiVariable variable2)
         {
-            // Both variables must be non-null and their wrapped values must share one runtime
-            // type, so a text value never links to a list or a number. If either Value property is
-            // null, GetType throws rather than returning false.
-            if (variable1 != null && variable2 != null && variable1.Value.GetType() == variable2.Value.GetType())
+            // Both variables and their values must be non-null and the values must share one
+            // runtime type, so a text value never links to a list or a number.
+            if (variable1 != null && variable2 != null && variable1.Value != null && variable2.Value != null && variable1.Value.GetType() == variable2.Value.GetType())
             {
                 // check for list
                 if (variable1.Variable.Value.GetType() == typeof(BraviDor.Data.Types.List))
                 {
-                    // Reached only after GetType has already been called on variable1's value, so
-                    // this guard protects the variable2 side.
                     if (variable1.Variable.Value == null || variable2.Variable.Value == null)
                         return false;
 

@@ -12,17 +12,13 @@ namespace BraviDor.UI.Data.Collections
     /// </summary>
     public class PropertyComparer<T> : IComparer<T>
     {
-        private readonly IComparer comparer;
+        private IComparer comparer;
         private PropertyDescriptor propertyDescriptor;
         private int reverse;
 
         public PropertyComparer(PropertyDescriptor property, ListSortDirection direction)
         {
-            this.propertyDescriptor = property;
-            Type comparerForPropertyType = typeof(Comparer<>).MakeGenericType(property.PropertyType);
-            // The comparer is chosen once here from the constructor's property type.
-            // SetPropertyAndDirection does not rebuild it.
-            this.comparer = (IComparer)comparerForPropertyType.InvokeMember("Default", BindingFlags.GetProperty | BindingFlags.Static | BindingFlags.Public, null, null, null);
+            this.SetPropertyDescriptor(property);
             this.SetListSortDirection(direction);
         }
 
@@ -39,6 +35,9 @@ namespace BraviDor.UI.Data.Collections
         private void SetPropertyDescriptor(PropertyDescriptor descriptor)
         {
             this.propertyDescriptor = descriptor;
+            // The comparer follows the property's type, so SetPropertyAndDirection rebuilds it.
+            Type comparerForPropertyType = typeof(Comparer<>).MakeGenericType(descriptor.PropertyType);
+            this.comparer = (IComparer)comparerForPropertyType.InvokeMember("Default", BindingFlags.GetProperty | BindingFlags.Static | BindingFlags.Public, null, null, null);
         }
 
         private void SetListSortDirection(ListSortDirection direction)
