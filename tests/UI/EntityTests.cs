@@ -87,6 +87,20 @@ namespace BraviDor.Tests.UI
 
 			Assert.Equal("old", proxy.Value);
 			Assert.Equal(ChangedState.Unchanged, proxy.State);
+
+			IVariableFilterProxy[] typed =
+			{
+				new FileVariableFilterProxy(new VariableFilter { Value = new File { Path = "a" } }),
+				new FolderVariableFilterProxy(new VariableFilter { Value = new Folder { Path = "a" } }),
+				new ListVariableFilterProxy(new VariableFilter { Value = new List { Value = "a" } })
+			};
+			foreach (var typedProxy in typed)
+			{
+				typedProxy.Value = "b";
+				Assert.Equal(ChangedState.Changed, typedProxy.State);
+				typedProxy.Revert();
+				Assert.Equal("a", typedProxy.Value);
+			}
 		}
 
 		[Fact]

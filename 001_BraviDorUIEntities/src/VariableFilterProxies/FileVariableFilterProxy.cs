@@ -30,6 +30,11 @@ namespace BraviDor.UI.Entities.VariableFilterProxies
                     base.Value = new File();
                     ((File)base.Value).ExtensionFilter = ((File)((IVariableValue)Variable).Value).ExtensionFilter;
                 }
+                else
+                {
+                    // The edit goes to a copy, so State becomes Changed and Revert restores the stored File.
+                    base.Value = ObjectCloner.Clone(base.Value);
+                }
                 ((File)base.Value).Path = (string)value;
             }
         }

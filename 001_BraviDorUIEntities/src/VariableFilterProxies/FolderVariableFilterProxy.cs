@@ -25,6 +25,11 @@ namespace BraviDor.UI.Entities.VariableFilterProxies
                 {
                     base.Value = new Folder();
                 }
+                else
+                {
+                    // The edit goes to a copy, so State becomes Changed and Revert restores the stored Folder.
+                    base.Value = ObjectCloner.Clone(base.Value);
+                }
                 ((Folder)base.Value).Path = (string)value;
             }
         }

@@ -29,6 +29,11 @@ namespace BraviDor.UI.Entities.VariableFilterProxies
                     base.Value = new BraviDor.Data.Types.List();
                     ((List)base.Value).PossibleValues.AddRange(((List)((IVariableValue)Variable).Value).PossibleValues.ToArray());
                 }
+                else
+                {
+                    // The edit goes to a copy, so State becomes Changed and Revert restores the stored List.
+                    base.Value = ObjectCloner.Clone(base.Value);
+                }
                 ((List)base.Value).Value = (string)value;
             }
         }
