@@ -46,8 +46,7 @@ namespace BraviDor.Logging
                 EventLog.CreateEventSource(_eventSourceName, LogName);
             }
 
-            // The entry is written with LogName as its source name, not _eventSourceName.
-            EventLog.WriteEntry(LogName, message, type);
+            EventLog.WriteEntry(_eventSourceName, message, type);
         }
 
         public void WriteErrorToLog(string message)
