@@ -22,7 +22,7 @@ namespace BraviDor.UI.Entities
         /// </summary>
         protected override RadTreeViewElement CreateTreeViewElement()
         {
-            return (RadTreeViewElement)new MyTreeViewElement();
+            return new MyTreeViewElement();
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Telerik.WinControls;
 using Telerik.WinControls.UI;
 
 namespace BraviDor.UI.Entities
@@ -28,7 +27,7 @@ namespace BraviDor.UI.Entities
         public MyTreeViewElement()
         {
             this.menu = new RadDropDownMenu();
-            this.menu.DropDownOpening += new CancelEventHandler(menu_DropDownOpening);
+            this.menu.DropDownOpening += menu_DropDownOpening;
         }
 
         private void InitializeContextMenu()
@@ -71,10 +70,10 @@ namespace BraviDor.UI.Entities
         /// </summary>
         protected override bool ProcessMouseDown(MouseEventArgs e)
         {
-            if ((e.Button == MouseButtons.Right))
+            if (e.Button == MouseButtons.Right)
             {
                 TreeNodeElement element = this.GetNodeElementAt(e.Location);
-                if ((element != null) && (!(element.Data.Current)))
+                if (element != null && !element.Data.Current)
                 {
                     return false;
                 }
@@ -98,7 +97,7 @@ namespace BraviDor.UI.Entities
             {
                 // Handled here only when a node is under the pointer; a click on empty space falls
                 // through to the default menu.
-                this.menu.Show(((RadElement)this).ElementTree.Control, location);
+                this.menu.Show(this.ElementTree.Control, location);
                 return true;
             }
 

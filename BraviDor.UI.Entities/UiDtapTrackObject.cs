@@ -56,9 +56,9 @@ namespace BraviDor.UI.Entities
         public T AmObject { get; set; }
 
         protected UiDtapTrackObject()
-            {
-                Changes = new List<UiDtapTrackObjectChange>();
-                Selected = true;
+        {
+            Changes = new List<UiDtapTrackObjectChange>();
+            Selected = true;
             ChildItems = new List<UiDtapTrackObject>();
         }
     }
