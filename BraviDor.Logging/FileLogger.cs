@@ -35,7 +35,7 @@ namespace BraviDor.Logging
                 var sw = new StreamWriter(this._filePath, true);
                 // Timestamps are UTC in the same format LogFileParser expects, for example
                 // "[2024-01-31 13:05:09] text".
-                sw.WriteLine("[{0}] {1}", DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"), logEntry);
+                sw.WriteLine("[{0}] {1}", DateTime.UtcNow.ToString(FileLoggerConfiguration.LogEntryDateTimeFormat), logEntry);
                 sw.Flush();
                 sw.Close();
             }
