@@ -25,7 +25,7 @@ namespace BraviDor.Data
 		/// Same result as ReadComputerStatus: a computer keeps one status file per parameter, so there
 		/// is no older file to skip.
 		/// </summary>
-		public DashboardComputer ReadComputerStatusOpmtimized(Guid computerId)
+		public DashboardComputer ReadComputerStatusOptimized(Guid computerId)
 		{
 			return ReadComputerStatus(computerId);
 		}

@@ -193,7 +193,7 @@ namespace BraviDor.Data
 		/// CopyAmObject on a pool thread. A package copy reports each file of its folder copied; a
 		/// cancelled token stops it with an OperationCanceledException and leaves no copy.
 		/// </summary>
-		public Task CopyAmObjecTask(IAMObject amObject, string nameOfCopy, Guid idOfCopy, AMProgress amProgress, CancellationToken cancellationToken, params object[] parameters)
+		public Task CopyAmObjectTask(IAMObject amObject, string nameOfCopy, Guid idOfCopy, AMProgress amProgress, CancellationToken cancellationToken, params object[] parameters)
 		{
 			return Task.Run(() => CopyObject(amObject, nameOfCopy, idOfCopy, amProgress, cancellationToken, parameters), cancellationToken);
 		}

@@ -86,7 +86,7 @@ namespace BraviDor.UI.Data
 
 		public BraviDor.Data.DashboardComputer ReadComputerStatusOptimized(Guid computerId)
 		{
-			return this.manager.ReadComputerStatusOpmtimized(computerId);
+			return this.manager.ReadComputerStatusOptimized(computerId);
 		}
 
 		public List<DashboardComputerParamaterData> ReadComputerMetrics(Guid computerGuid)
@@ -473,8 +473,8 @@ namespace BraviDor.UI.Data
 				}
 			}
 			var packages = packageGuids.Select(id => manager.Environment.Packages.FirstOrDefault(package => package.Id == id)).ToList();
-			var remainigPackages = GetCollectionPackages(collection).Where(p => packages.All(pack => pack.Id != p.Id));
-			packages.AddRange(remainigPackages);
+			var remainingPackages = GetCollectionPackages(collection).Where(p => packages.All(pack => pack.Id != p.Id));
+			packages.AddRange(remainingPackages);
 			return packages;
 		}
 
@@ -618,7 +618,7 @@ namespace BraviDor.UI.Data
 
     public async Task CopyAmObjectTask(IAMObject amObject, string nameOfCopy, Guid idOfCopy, AMProgress amProgress, CancellationToken cancellationToken, params object[] parameters)
     {
-      await this.manager.CopyAmObjecTask(amObject, nameOfCopy, idOfCopy, amProgress, cancellationToken, parameters);
+      await this.manager.CopyAmObjectTask(amObject, nameOfCopy, idOfCopy, amProgress, cancellationToken, parameters);
     }
 
     #endregion

@@ -103,7 +103,7 @@ namespace BraviDor.UI.Data.Blueprints
                 foreach (var media in _packageMediaStorage)
                 {
                     MediaImportState state;
-                    var associatedMedia = mediasInEnvironment.FirstOrDefault(media1 => media1.Equals(media.Value.MediaInfo));
+                    var associatedMedia = mediasInEnvironment.FirstOrDefault(m => m.Equals(media.Value.MediaInfo));
                     if (associatedMedia != null)
                     {
                         if (ExportMedia)
@@ -187,7 +187,7 @@ namespace BraviDor.UI.Data.Blueprints
         public List<UiCollection> GetCollections()
         {
             SetCollectionHierarchies();
-            return Collections.OrderBy(var => var.OrderNumber == 0 ? int.MaxValue : var.OrderNumber).ToList();
+            return Collections.OrderBy(c => c.OrderNumber == 0 ? int.MaxValue : c.OrderNumber).ToList();
         }
 
         /// <summary>
@@ -227,7 +227,7 @@ namespace BraviDor.UI.Data.Blueprints
         {
             foreach (var link in CollectionLinks)
             {
-                var collection = Collections.FirstOrDefault(collection2 => collection2.Id == link.Collection.Id);
+                var collection = Collections.FirstOrDefault(c => c.Id == link.Collection.Id);
                 if (collection != null) link.Collection = collection;
             }
         }
@@ -291,9 +291,9 @@ namespace BraviDor.UI.Data.Blueprints
         {
             foreach (var c in Collections)
             {
-                foreach (var var in c.GetGlobalVariables().Where(v => _visibleVariableIds.FirstOrDefault(i => i.Item1 == v.Variable.Id && i.Item2 == v.Variable.ParentId) != null))
+                foreach (var variable in c.GetGlobalVariables().Where(v => _visibleVariableIds.FirstOrDefault(i => i.Item1 == v.Variable.Id && i.Item2 == v.Variable.ParentId) != null))
                 {
-                    c.AddVariableOverride(var.Variable);
+                    c.AddVariableOverride(variable.Variable);
                 }
             }
         }

@@ -41,7 +41,7 @@ namespace BraviDor.UI.Data.Dtap
         {
             this._dtapManager = new DtapDataManager();
 
-            this.CurrentDataManager = this._dtapManager.CreateNewDataManagerIntance();
+            this.CurrentDataManager = this._dtapManager.CreateNewDataManagerInstance();
             this.AvailableEnvironments = this._dtapManager.GetNextEnvironmentList();
         }
 
@@ -55,7 +55,7 @@ namespace BraviDor.UI.Data.Dtap
         /// </summary>
         public void ReadNextEnvironment()
         {
-            this.NextDataManager = this._dtapManager.CreateNewDataManagerIntance(this.NextEnvironmentId);
+            this.NextDataManager = this._dtapManager.CreateNewDataManagerInstance(this.NextEnvironmentId);
         }
 
         public void ReadCurrentPrivateVariables(Guid packageId)
@@ -100,7 +100,7 @@ namespace BraviDor.UI.Data.Dtap
 
             foreach (var variable in variableList)
             {
-                var existingVariable = nextEnvVariables.FirstOrDefault(var => (var.Id == variable.Id && var.ParentId == variable.ParentId));
+                var existingVariable = nextEnvVariables.FirstOrDefault(v => (v.Id == variable.Id && v.ParentId == variable.ParentId));
                 if (existingVariable != null)
                 {
                     variable.Value = existingVariable.Value;

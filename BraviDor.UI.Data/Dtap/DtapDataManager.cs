@@ -22,12 +22,12 @@ namespace BraviDor.UI.Data.Dtap
         /// <summary>
         /// Opens the environment currently selected in the UI.
         /// </summary>
-        public DataManager CreateNewDataManagerIntance()
+        public DataManager CreateNewDataManagerInstance()
         {
             return new DataManager(UIDataController.Controller.Manager.GetCentralPath(), UIDataController.Controller.Environment.Id);
         }
 
-        public DataManager CreateNewDataManagerIntance(Guid environmentId)
+        public DataManager CreateNewDataManagerInstance(Guid environmentId)
         {
             return new DataManager(UIDataController.Controller.Manager.GetCentralPath(), environmentId);
         }
@@ -37,7 +37,7 @@ namespace BraviDor.UI.Data.Dtap
         /// </summary>
         public Environment GetClonedCurrentEnvironment()
         {
-            return this.CreateNewDataManagerIntance().Environment;
+            return this.CreateNewDataManagerInstance().Environment;
         }
 
         public DtapChain GetDtapChain(Guid environmentId)
@@ -48,7 +48,7 @@ namespace BraviDor.UI.Data.Dtap
 
         public List<Environment> GetNextEnvironmentList()
         {
-            var nextEnvironmentId = new List<Environment>();
+            var nextEnvironments = new List<Environment>();
 
             var currentEnvironment = UIDataController.Controller.Environment;
             var dtapChain = this.GetDtapChain(currentEnvironment.Id);
@@ -56,18 +56,17 @@ namespace BraviDor.UI.Data.Dtap
             {
 
                 // Find next EnvironmentType
-                var nextEnvironmentType = ((EnvironmentType[])Enum.GetValues(typeof(EnvironmentType))).Cast<EnvironmentType>().FirstOrDefault(e => e > currentEnvironment.Type && dtapChain.Environments.FirstOrDefault(env => env.Type == e) != null);
+                var nextEnvironmentType = ((EnvironmentType[])Enum.GetValues(typeof(EnvironmentType))).FirstOrDefault(e => e > currentEnvironment.Type && dtapChain.Environments.FirstOrDefault(env => env.Type == e) != null);
                 NextEnvironmentType = nextEnvironmentType;
                 // Guards the default case, so the last stage yields an empty list.
                 if (currentEnvironment.Type < nextEnvironmentType)
                 {
-                    var nextEnvironmentList = dtapChain.Environments.Where(e => e.Type == nextEnvironmentType).ToList();
-                    nextEnvironmentId.AddRange(nextEnvironmentList);
+                    nextEnvironments.AddRange(dtapChain.Environments.Where(e => e.Type == nextEnvironmentType));
                 }
             }
 
             // Empty when there is no chain or no later stage.
-            return nextEnvironmentId;
+            return nextEnvironments;
         }
         #endregion Getters & Setters
     }
