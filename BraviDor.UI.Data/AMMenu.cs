@@ -54,7 +54,7 @@ namespace BraviDor.UI.Data
 		/// </summary>
 		public AMMenu CreateRootMenu()
 		{
-			AMMenu aMMenu = new AMMenu();
+			AMMenu rootMenu = new AMMenu();
 
 			// Create dashboard
 			var dashboard = new AMMenuItem() {
@@ -62,24 +62,21 @@ namespace BraviDor.UI.Data
 				ContentType = "Dashboard",
 				IdentificationKey = "DashboardRootMenu"
 			};
-			aMMenu.Items.Add(dashboard);
+			rootMenu.Items.Add(dashboard);
 
 			// Create Collections menu
-			List<AMMenuItem> collections = new List<AMMenuItem>();
-			AMMenuItem collection = new AMMenuItem() {
+			AMMenuItem collectionsItem = new AMMenuItem() {
 				Title = "Collections",
 				ContentType = "Collections",
 				IdentificationKey = "CollectionsRootMenu"
 			};
-			collection.SubItems.AddRange(CreateMenuItems(createXElement("Collections", "Collection")));
+			collectionsItem.SubItems.AddRange(CreateMenuItems(createXElement("Collections", "Collection")));
 
-			collections.Add(collection);
 			// Add Collections menu to the root menu
-			aMMenu.Items.AddRange(collections);
+			rootMenu.Items.Add(collectionsItem);
 
 
 			// Create Layers menu
-			List<AMMenuItem> layers = new List<AMMenuItem>();
 			AMMenuItem layersItem = new AMMenuItem() {
 				Title = "Layers",
 				ContentType = "Layers",
@@ -87,23 +84,20 @@ namespace BraviDor.UI.Data
 			};
 			layersItem.SubItems.AddRange(CreateMenuItems(createXElement("Layers", "Layer")));
 
-			layers.Add(layersItem);
 			// Add Layers menu to the root menu
-			aMMenu.Items.AddRange(layers);
+			rootMenu.Items.Add(layersItem);
 
 
 			// Create Packages menu
-			List<AMMenuItem> packages = new List<AMMenuItem>();
 			AMMenuItem packageCategories = new AMMenuItem() {
 				Title = "Packages",
 				ContentType = "PackageCategories",
 				IdentificationKey = "PackagesRootMenu"
 			};
 			packageCategories.SubItems.AddRange(CreateMenuItems(createXElement("Packages", "Package")));
-			
-			packages.Add(packageCategories);
+
 			// Add Packages menu to the root menu
-			aMMenu.Items.AddRange(packages);
+			rootMenu.Items.Add(packageCategories);
 
 			// Create Media menu
 			var media = new AMMenuItem() {
@@ -111,7 +105,7 @@ namespace BraviDor.UI.Data
 				ContentType = "Media",
 				IdentificationKey = "MediaRootMenu"
 			};
-			aMMenu.Items.Add(media);
+			rootMenu.Items.Add(media);
 
 			// Create User targeted layers menu
 			var utlsFolder = new AMMenuItem() {
@@ -120,9 +114,9 @@ namespace BraviDor.UI.Data
 				IdentificationKey = "UTLRootMenu"
 			};
 			utlsFolder.SubItems.AddRange(CreateMenuItems(createXElement("UTLs", "UTL")));
-			aMMenu.Items.Add(utlsFolder);
+			rootMenu.Items.Add(utlsFolder);
 
-			return aMMenu;
+			return rootMenu;
 		}
 
 		private XElement createXElement(string source, string contentType)
@@ -141,9 +135,9 @@ namespace BraviDor.UI.Data
 			// an empty list.
 			if (xElement.Name == itemXName)
 			{
-				var aMMenuItem = new AMMenuItem();
-				FillParameters(xElement, aMMenuItem);
-				menuItems.Add(aMMenuItem);
+				var menuItem = new AMMenuItem();
+				FillParameters(xElement, menuItem);
+				menuItems.Add(menuItem);
 			}
 			else if (xElement.Name == itemListXName)
 			{

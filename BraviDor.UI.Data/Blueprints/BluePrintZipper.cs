@@ -12,7 +12,7 @@ using System.Threading;
 
 namespace BraviDor.UI.Data.Blueprints
 {
-    [System.Serializable]
+    [Serializable]
     public class BluePrintZipper
     {
         private readonly AMBlueprint _blueprint;

@@ -14,9 +14,7 @@ namespace BraviDor.UI.Data.Blueprints
 
         public override Type BindToType(string assemblyName, string typeName)
         {
-
-            Type resultType = null;
-            resultType = Type.GetType(String.Format("{0}, {1}", typeName, assemblyName));
+            Type resultType = Type.GetType(String.Format("{0}, {1}", typeName, assemblyName));
 
             if (resultType == null && typeName.Contains(LegacyAssemblyName))
             {

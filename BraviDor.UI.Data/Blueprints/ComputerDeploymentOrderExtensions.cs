@@ -22,7 +22,7 @@ namespace BraviDor.UI.Data.Blueprints
 
         public static string[] GetFriendlyNames()
         {
-            return Enum.GetValues(typeof (ComputerDeploymentOrder)).Cast<Object>().Select(value => ((ComputerDeploymentOrder) value).ToFriendlyString()).ToArray();
+            return Enum.GetValues(typeof (ComputerDeploymentOrder)).Cast<ComputerDeploymentOrder>().Select(value => value.ToFriendlyString()).ToArray();
         }
     }
 }

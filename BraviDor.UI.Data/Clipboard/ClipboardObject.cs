@@ -1,7 +1,5 @@
 namespace BraviDor.UI.Data.Clipboard
 {
-    using BraviDor.UI.Data.Clipboard;
-
     public class ClipboardObject
     {
         public object Parent { get; set; }
