@@ -207,11 +207,11 @@ namespace BraviDor.UI.Data.Blueprints
 		private List<UiActionSet> GetActionSets(Guid packageId)
 		{
 			List<ActionSet> actionSets = new List<ActionSet>();
-              // Reloads the action items into the environment, and the package is then looked up
-              // there. If the package is not in the environment, the result is empty.
-              UIDataController.Controller.Manager.ReadActionItems(packageId, ReplaceRelativePathsInActionItemVariables);
+			// Reloads the action items into the environment, and the package is then looked up
+			// there. If the package is not in the environment, the result is empty.
+			UIDataController.Controller.Manager.ReadActionItems(packageId, ReplaceRelativePathsInActionItemVariables);
 
-			  Package package = UIDataController.Controller.Environment.Packages.FirstOrDefault(p => p.Id == packageId);
+			Package package = UIDataController.Controller.Environment.Packages.FirstOrDefault(p => p.Id == packageId);
 
 			if (package != null)
 			{
